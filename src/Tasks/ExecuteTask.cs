@@ -84,7 +84,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                                     Percent = (current + 1) / total,
                                     Result = result,
                                     Status = result == null ? SoftPartStatus.Skip :
-                                        (result.SetupSucceeded ? SoftPartStatus.Succeeded : SoftPartStatus.Failed),
+                                        (result.SetupSucceeded ? SoftPartStatus.Success : SoftPartStatus.Error),
                                 };
                                 this.RaiseLogMessage("Result: " + e.Action);
                                 RaiseProgressEvent(e);
