@@ -21,6 +21,14 @@ namespace InventoryWorker.Tests
         /// </summary>
         static string RunProgram(string args)
         {
+            string errors;
+            string dir = RunProgram(args, out errors);
+            Assert.True(errors.Length == 0, errors);
+            return dir;
+        }
+
+        static string RunProgram(string args, out string errors)
+        {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InventoryWorker.exe") + "\" " + args)
@@ -31,9 +39,8 @@ namespace InventoryWorker.Tests
             };
             using (Process process = Process.Start(start))
             {
-                string errors = process.StandardError.ReadToEnd();
+                errors = process.StandardError.ReadToEnd();
                 Assert.True(process.WaitForExit(60000));
-                Assert.True(process.ExitCode == 0, errors);
             }
             return dir;
         }
@@ -119,6 +126,19 @@ namespace InventoryWorker.Tests
                 Assert.Contains("Program: Starting Inventory Worker. Command line: -l run.log -o out.xml", log);
                 Assert.Contains("END COMMAND ANALYSIS", log);
             }
+        }
+
+        [Fact]
+        public void Log_WithoutPathGoesToTheTimestampedDefaultWhereAFatalErrorIsLoggedAndShown()
+        {
+            string output = "/" + Guid.NewGuid().ToString("N") + "/out.xml";
+            string errors;
+            RunProgram("-o " + output, out errors);
+
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Siemens\Automation\Logfiles\Setup");
+            string log = Directory.GetFiles(folder, "Inv_Worker_*.log").Select(File.ReadAllText).Single(text => text.Contains(output));
+            Assert.Contains("[Error] FatalError: Exception: System.IO.DirectoryNotFoundException", log);
+            Assert.Contains("Log file: " + folder, errors);
         }
 
         [Fact]
