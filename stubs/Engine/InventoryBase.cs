@@ -125,7 +125,10 @@ namespace Siemens.Automation.Setup.Sia.Engine.Inventory
                     using (RegistryKey key = parent.OpenSubKey(name))
                     {
                         string id = path + @"\" + name;
-                        DataRow row = AddPart(key, id, type, name, editionMain, type == SoftPartType.SetupEin ? name : null);
+                        // WorkerInventory builds the keys of products and bundles from their names;
+                        // a unit's key is its client entry and its name a value.
+                        bool unit = type == SoftPartType.SetupEin;
+                        DataRow row = AddPart(key, id, type, unit ? (string)key.GetValue("Name", name) : name, editionMain, unit ? name : null);
                         using (RegistryKey clientsKey = key.OpenSubKey("Clients"))
                         {
                             foreach (string client in clientsKey == null ? new string[0] : clientsKey.GetSubKeyNames())
@@ -139,13 +142,10 @@ namespace Siemens.Automation.Setup.Sia.Engine.Inventory
             }
         }
 
-        /// <summary>
-        /// Names shown to users come from values: registry key names may have lost their case.
-        /// </summary>
-        private DataRow AddPart(RegistryKey key, string id, SoftPartType type, string keyName, string editionMain, string clientEntry)
+        private DataRow AddPart(RegistryKey key, string id, SoftPartType type, string name, string editionMain, string clientEntry)
         {
-            Func<string, string> value = name => key == null || key.GetValue(name) == null ? null : key.GetValue(name).ToString();
-            return m_ds.Tables["Part"].Rows.Add(id, type.ToString(), value("Name") ?? keyName, value("EditionMain") ?? editionMain,
+            Func<string, string> value = valueName => key == null || key.GetValue(valueName) == null ? null : key.GetValue(valueName).ToString();
+            return m_ds.Tables["Part"].Rows.Add(id, type.ToString(), name, value("EditionMain") ?? editionMain,
                 value("DisplayName"), value("DisplayVersion"), value("Release"), value("SetupType"), clientEntry);
         }
 

@@ -32,7 +32,7 @@ namespace InventoryWorker.Tests
                 task.ProgressChanged += (s, e) => e.Cancel = true;
                 task.Run();
 
-                Assert.Equal(new[] { "Beta Running", "B Skip" }, task.Results.Select(r => r.Key.Name + " " + r.Value));
+                Assert.Equal(new[] { "beta Running", "B Skip" }, task.Results.Select(r => r.Key.Name + " " + r.Value));
                 Assert.True(Machine.Exists(@"ed1\Products\beta"));
                 Assert.True(Machine.Exists(@"SetupUnits\msi_b"));
             }

@@ -57,12 +57,17 @@ namespace InventoryWorker.Tests
                     rows = Machine.Field<DataGridView>(form, "grdUnits").Rows.Cast<DataGridViewRow>()
                         .Select(r => r.Cells["Status"].Value + " " + r.Cells["Name"].Value).ToArray();
                 };
+                // Closes a window that hangs, so that the test fails instead of waiting forever.
+                Timer timeout = new Timer() { Interval = 30000 };
+                timeout.Tick += delegate { form.Close(); };
+                timeout.Start();
                 Application.Run(form);
+                timeout.Dispose();
 
-                Assert.Equal(new[] { "Success Beta", "Success B" }, rows);
+                Assert.Equal(new[] { "Success beta", "Success B" }, rows);
                 Assert.False(Machine.Exists(@"ed1\Products\beta"));
                 Assert.False(Machine.Exists(@"SetupUnits\msi_b"));
-                Assert.False(Machine.Exists(@"SetupUnits\msi_shared\Clients\Beta"));
+                Assert.False(Machine.Exists(@"SetupUnits\msi_shared\Clients\beta"));
                 Assert.True(Machine.Exists(@"SetupUnits\msi_shared"));
             }
         }

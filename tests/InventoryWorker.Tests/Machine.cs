@@ -25,23 +25,23 @@ namespace InventoryWorker.Tests
         }
 
         /// <summary>
-        /// ed1: products Alpha and Beta (Beta below Alpha), bundle Pack holding Alpha; units A (MSI
-        /// of Alpha), PatchA (patch on A), Shared (Alpha and Beta), B (Beta), Tool (Foreign, Alpha)
-        /// and Orphan (Alpha and the dead client entry Gone).
+        /// ed1: products alpha and beta (beta below alpha), bundle pack holding alpha; units A (MSI
+        /// of alpha), PatchA (patch on A), Shared (alpha and beta), B (beta), Tool (Foreign, alpha)
+        /// and Orphan (alpha and the dead client entry gone).
         /// </summary>
         public static Machine Sample()
         {
             return new Machine()
                 .Key("ed1", "DisplayName=Edition One")
-                .Key(@"ed1\Products\alpha", "Name=Alpha", "DisplayName=Alpha Suite", "DisplayVersion=1.0")
-                .Key(@"ed1\Products\beta", "Name=Beta", "DisplayName=Beta Addon", "DisplayVersion=1.0").Key(@"ed1\Products\beta\Clients\Alpha")
-                .Key(@"Global\Bundles\pack", "Name=Pack").Key(@"Global\Bundles\pack\Products\Alpha")
-                .Unit("msi_a", "A", "MSI", "Alpha")
+                .Key(@"ed1\Products\alpha", "DisplayName=Alpha Suite", "DisplayVersion=1.0")
+                .Key(@"ed1\Products\beta", "DisplayName=Beta Addon", "DisplayVersion=1.0").Key(@"ed1\Products\beta\Clients\alpha")
+                .Key(@"Global\Bundles\pack").Key(@"Global\Bundles\pack\Products\alpha")
+                .Unit("msi_a", "A", "MSI", "alpha")
                 .Unit("patch_a", "PatchA", "Patch", "A")
-                .Unit("msi_shared", "Shared", "MSI", "Alpha", "Beta")
-                .Unit("msi_b", "B", "MSI", "Beta")
-                .Unit("foreign", "Tool", "Foreign", "Alpha")
-                .Unit("orphan", "Orphan", "MSI", "Alpha", "Gone");
+                .Unit("msi_shared", "Shared", "MSI", "alpha", "beta")
+                .Unit("msi_b", "B", "MSI", "beta")
+                .Unit("foreign", "Tool", "Foreign", "alpha")
+                .Unit("orphan", "Orphan", "MSI", "alpha", "gone");
         }
 
         public Machine Key(string path, params string[] values)

@@ -14,7 +14,7 @@ namespace InventoryWorker.Tests
         {
             using (Machine machine = Machine.Sample())
             {
-                machine.Key(@"SetupUnits\plain", "Name=Plain", "SetupType=MSI").Key(@"SetupUnits\plain\Clients\Beta");
+                machine.Key(@"SetupUnits\plain", "Name=Plain", "SetupType=MSI").Key(@"SetupUnits\plain\Clients\beta");
                 using (frmWizard form = JobTests.Load(new frmWizard()))
                 {
                     TreeNode alpha = Machine.Field<TreeView>(form, "trvProducts").Nodes[0].Nodes[0];

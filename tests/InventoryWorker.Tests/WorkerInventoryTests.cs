@@ -26,11 +26,11 @@ namespace InventoryWorker.Tests
         }
 
         [Theory]
-        [InlineData("Beta", false, "B Beta")]
+        [InlineData("Beta", false, "B beta")]
         [InlineData(@"setupunits\MSI_B", false, "B")]
         [InlineData("Tool, b", false, "B Tool")]
-        [InlineData("Alpha", false, "A Alpha B Beta PatchA Shared Tool")]
-        [InlineData("Beta", true, "A Alpha B Beta gone Orphan Pack PatchA Shared Tool")]
+        [InlineData("Alpha", false, "A alpha B beta PatchA Shared Tool")]
+        [InlineData("Beta", true, "A alpha B beta gone Orphan pack PatchA Shared Tool")]
         public void Analysis_TakesIdsOrNamesWithTheirRelatedUnitsParentsFirst(string remove, bool recursive, string expected)
         {
             using (Machine.Sample())
@@ -59,7 +59,7 @@ namespace InventoryWorker.Tests
             using (Machine machine = Machine.Sample())
             {
                 Assert.Empty(Machine.Analyse("Nothing").UninstallScript);
-                machine.Key(@"ed2\Products\alpha", "Name=Alpha");
+                machine.Key(@"ed2\Products\alpha");
                 Assert.Empty(Machine.Analyse("Alpha").UninstallScript);
             }
         }
@@ -72,7 +72,7 @@ namespace InventoryWorker.Tests
                 WorkerInventory inventory = Machine.Analyse("Pack", true);
                 Assert.True(inventory.Uninstall(Part(inventory, "Alpha"), inventory.UninstallScript).SetupSucceeded);
                 Assert.False(Machine.Exists(@"ed1\Products\alpha"));
-                Assert.False(Machine.Exists(@"SetupUnits\msi_a\Clients\Alpha"));
+                Assert.False(Machine.Exists(@"SetupUnits\msi_a\Clients\alpha"));
                 Assert.False(Machine.Exists(@"SetupUnits\orphan\Clients\Alpha"));
                 Assert.False(Machine.Exists(@"Global\Bundles\pack\Products\Alpha"));
                 Assert.True(Machine.Exists(@"SetupUnits\msi_a"));
