@@ -73,12 +73,9 @@ namespace Siemens.Automation.Setup.Sia.Engine.Inventory
                 }
                 ReadChildren(root, @"Global\Bundles", SoftPartType.Bundle, null, clients, delegate(RegistryKey key, DataRow bundle)
                 {
-                    using (RegistryKey products = key.OpenSubKey("Products"))
+                    foreach (string product in SubKeyNames(key, "Products"))
                     {
-                        foreach (string product in products == null ? new string[0] : products.GetSubKeyNames())
-                        {
-                            bundleProducts.Add(new string[] { (string)bundle["UniqueId"], product });
-                        }
+                        bundleProducts.Add(new string[] { (string)bundle["UniqueId"], product });
                     }
                 });
                 ReadChildren(root, "SetupUnits", SoftPartType.SetupEin, null, clients, delegate(RegistryKey key, DataRow unitRow)
@@ -118,27 +115,32 @@ namespace Siemens.Automation.Setup.Sia.Engine.Inventory
         /// </summary>
         private void ReadChildren(RegistryKey root, string path, SoftPartType type, string editionMain, List<string[]> clients, Action<RegistryKey, DataRow> added)
         {
-            using (RegistryKey parent = root.OpenSubKey(path))
+            foreach (string name in SubKeyNames(root, path))
             {
-                foreach (string name in parent == null ? new string[0] : parent.GetSubKeyNames())
+                string id = path + @"\" + name;
+                using (RegistryKey key = root.OpenSubKey(id))
                 {
-                    using (RegistryKey key = parent.OpenSubKey(name))
+                    // WorkerInventory builds the keys of products and bundles from their names;
+                    // a unit's key is its client entry and its name a value.
+                    bool unit = type == SoftPartType.SetupEin;
+                    DataRow row = AddPart(key, id, type, unit ? (string)key.GetValue("Name", name) : name, editionMain, unit ? name : null);
+                    foreach (string client in SubKeyNames(key, "Clients"))
                     {
-                        string id = path + @"\" + name;
-                        // WorkerInventory builds the keys of products and bundles from their names;
-                        // a unit's key is its client entry and its name a value.
-                        bool unit = type == SoftPartType.SetupEin;
-                        DataRow row = AddPart(key, id, type, unit ? (string)key.GetValue("Name", name) : name, editionMain, unit ? name : null);
-                        using (RegistryKey clientsKey = key.OpenSubKey("Clients"))
-                        {
-                            foreach (string client in clientsKey == null ? new string[0] : clientsKey.GetSubKeyNames())
-                            {
-                                clients.Add(new string[] { id, client });
-                            }
-                        }
-                        added(key, row);
+                        clients.Add(new string[] { id, client });
                     }
+                    added(key, row);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The subkey names of key\path, none if it is missing.
+        /// </summary>
+        private static string[] SubKeyNames(RegistryKey key, string path)
+        {
+            using (RegistryKey sub = key.OpenSubKey(path))
+            {
+                return sub == null ? new string[0] : sub.GetSubKeyNames();
             }
         }
 

@@ -86,7 +86,7 @@ namespace InventoryWorker.Tests
         }
 
         /// <summary>
-        /// The uninstall script's part names for a Remove string, as the analysis builds it.
+        /// The inventory that the analysis builds for a Remove string.
         /// </summary>
         public static WorkerInventory Analyse(string remove, bool recursive = false)
         {
