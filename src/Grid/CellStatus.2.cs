@@ -40,9 +40,9 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
         /// <param name="context">The context.</param>
         protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
         {
-            // Fallback for null, DBNull, text that is not a SoftPartStatus name or number, and
-            // statuses with no entry in the dictionary.
-            Bitmap bm = Resources.ICO_PE_LEDdisabled.ToBitmap();
+            // The disabled image is made only as the fallback for null, DBNull, text that is not a
+            // SoftPartStatus name or number, and statuses with no entry in the dictionary.
+            Bitmap bm = null;
 
             if (value != null && value != DBNull.Value)
             {
@@ -60,7 +60,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
                 {
                 }
             }
-            return bm;
+            return bm ?? Resources.ICO_PE_LEDdisabled.ToBitmap();
         }
 
         private static Dictionary<SoftPartStatus, Bitmap> s_StatusImages = new Dictionary<SoftPartStatus, Bitmap>();

@@ -34,7 +34,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
 
         protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
         {
-            Bitmap image = Resources.ICO_PE_LEDdisabled.ToBitmap();
+            Bitmap image = null;
 			if (value != null && value != DBNull.Value)
 			{
                 try
@@ -52,7 +52,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
                 {
                 }
             }
-            return image;
+            return image ?? Resources.ICO_PE_LEDdisabled.ToBitmap();
         }
     }
 }

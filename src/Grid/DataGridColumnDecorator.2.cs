@@ -101,7 +101,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
                 {
                     // A same-named column is removed first, so re-decorating replaces a column
                     // instead of duplicating it. The new column is added at the end.
-                    if (grid.Columns.Contains(col.Name))
+                    if (col.Name != null && grid.Columns.Contains(col.Name))
                     {
                         grid.Columns.Remove(col.Name);
                     }

@@ -50,7 +50,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
                 foreach (var description in columnDescriptions)
                 {
                     // remove existing column if any with same name
-                    if (grid.Columns.Contains(description.Name))
+                    if (description.Name != null && grid.Columns.Contains(description.Name))
                     {
                         grid.Columns.Remove(description.Name);
                     }
@@ -85,7 +85,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Grid
                     }
                     column.ReadOnly = description.ReadOnly;
                     column.DefaultCellStyle.Alignment = description.Alignment;
-                    if (description.Multiline.HasValue)
+                    if (description.Multiline == true)
                     {
                         column.DefaultCellStyle.WrapMode = DataGridViewTriState.True;
                     }

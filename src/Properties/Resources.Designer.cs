@@ -48,7 +48,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon ICO_PE_LEDBlue {
             get {
@@ -58,7 +58,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon ICO_PE_LEDdisabled {
             get {
@@ -68,7 +68,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon ICO_PE_LEDGreen {
             get {
@@ -78,7 +78,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon ICO_PE_LEDRed {
             get {
@@ -88,7 +88,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon ICO_PE_LEDYellow {
             get {
@@ -98,7 +98,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized resource of type System.Drawing.Icon.
+        ///   Looks up a localized resource of type System.Drawing.Icon similar to (Icon).
         /// </summary>
         internal static System.Drawing.Icon ICO_PE_SetupActive {
             get {

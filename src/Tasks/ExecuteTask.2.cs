@@ -76,6 +76,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                         if (CancellationPending)
                         {
                             RaiseLogMessage("Unit will be skipped due to pending cancellation (from event): " + part.ToString());
+                            ++current;
                             continue;
                         }
 

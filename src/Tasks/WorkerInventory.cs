@@ -81,7 +81,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                         if (allParts.ContainsKey(unitName))
                         {
                             this.RaiseLogMessage("Recognized as unit's IDENTIFIER: " + unitName);
-                            partsToRemove.Add(unitName, allParts[unitName]);
+                            partsToRemove[unitName] = allParts[unitName];
                         }
                         else
                         {
@@ -100,7 +100,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                             if (possibleParts.Count == 1)
                             {
                                 this.RaiseLogMessage("Recognized as unique name of the units installed on the machine: " + unitName);
-                                partsToRemove.Add(possibleParts[0].UniqueId, possibleParts[0]);
+                                partsToRemove[possibleParts[0].UniqueId] = possibleParts[0];
                             }
                             else
                             {
