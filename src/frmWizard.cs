@@ -192,26 +192,26 @@ namespace Siemens.Automation.Setup.Inventory.Worker
                         SoftSePro pr = pgm as SoftSePro;
                         if (pr != null)
                         {
-                            bool setelse = false;
+                            bool hasProductParent = false;
                             // A product with any product parent is left out here and appears only
                             // as a child of a root product.
                             foreach (SoftPart prnt in pr.ParentParts.Values)
                             {
                                 if (prnt is SoftSePro)
                                 {
-                                    setelse = true; break;
+                                    hasProductParent = true; break;
                                 }
                             }
-                            if (setelse == false)
+                            if (hasProductParent == false)
                             {
-                                TreeNode programm = GetProductNode(pr);
-                                edition.Nodes.Add(programm);
-                                foreach (SoftPart pgm1 in pr.ChildParts.Values)
+                                TreeNode productNode = GetProductNode(pr);
+                                edition.Nodes.Add(productNode);
+                                foreach (SoftPart childPart in pr.ChildParts.Values)
                                 {
-                                    SoftSePro pr1 = pgm1 as SoftSePro;
-                                    if (pr1 != null)
+                                    SoftSePro childProduct = childPart as SoftSePro;
+                                    if (childProduct != null)
                                     {
-                                        programm.Nodes.Add(GetProductNode(pr1));
+                                        productNode.Nodes.Add(GetProductNode(childProduct));
                                     }
                                 }
                             }

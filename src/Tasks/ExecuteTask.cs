@@ -26,7 +26,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
             {
                 // Percent is a fraction, not 0 to 100. With 4 parts, the third reports 2/4 = 0.5
                 // when it starts and 3/4 = 0.75 when it completes.
-                decimal total = (decimal)Inventory.UninstallScript.Count;
+                decimal total = Inventory.UninstallScript.Count;
                 decimal current = 0;
                 // An empty script raises no progress events.
                 if (total > 0)

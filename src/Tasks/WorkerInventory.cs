@@ -118,12 +118,12 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                     remainings.AddRange(partsToRemove.Values);
                     this.RaiseLogMessage(LogMessageSeverity.StartImportant, "START adding related units. RECURSIVE: " + this.CommandLine.Recursive);
                     // Breadth-first expansion: each pass looks only at the parts added in the
-                    // previous pass. A part enters remainings2 only when it is first put into
+                    // previous pass. A part enters addedParts only when it is first put into
                     // partsToRemove, and that set only grows, so the loop ends.
                     while (remainings.Count > 0)
                     {
                         this.RaiseLogMessage("Units to analyse: " + remainings.Count);
-                        List<SoftPart> remainings2 = new List<SoftPart>();
+                        List<SoftPart> addedParts = new List<SoftPart>();
                         foreach (SoftPart part in remainings)
                         {
                             this.RaiseLogMessage("UNIT: " + part.ToString());
@@ -149,7 +149,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                                 {
                                     this.RaiseLogMessage("Adding related child: " + child.ToString());
                                     partsToRemove.Add(childKey, child);
-                                    remainings2.Add(child);
+                                    addedParts.Add(child);
                                 }
                             }
 
@@ -164,12 +164,12 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                                     {
                                         this.RaiseLogMessage("Adding related parent: " + parent.ToString());
                                         partsToRemove.Add(parentKey, parent);
-                                        remainings2.Add(parent);
+                                        addedParts.Add(parent);
                                     }
                                 }
                             }
                         }
-                        remainings = remainings2;
+                        remainings = addedParts;
                     }
                     this.RaiseLogMessage(LogMessageSeverity.EndImportant, "END adding related units");
                 }
@@ -239,7 +239,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
         {
             IInstallResult result = null;
             this.RaiseLogMessage("Uninstalling unit: " + part.ToString());
-            // divide by SoftpPartType
+            // divide by SoftPartType
             if (part.PartType == SoftPartType.SetupEin)
             {
                 SoftSePa sepa = part as SoftSePa;

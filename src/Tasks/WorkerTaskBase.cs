@@ -82,5 +82,5 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
         {
             this.CancellationPending = true;
         }
-    } // c-l-a-s-s  end
+    } // end class
 }
