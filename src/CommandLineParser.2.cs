@@ -107,19 +107,19 @@ namespace Siemens.Automation.Setup.Inventory.Worker
             while (argsEnum.MoveNext())
             {
                 string current = argsEnum.Current;
-                string tmpData = null;
+                string inlinedValue = null;
                 // Arguments without a leading '/' or '-' are never matched here, so a separated
                 // value is only taken through the MoveNext below.
                 string arg = current.TrimStart('/', '-');
                 if (arg.Length != current.Length)
                 {
                     // Accepted forms are -name, -name=value and the same with ShortName;
-                    // "-o=x.xml" gives tmpData "x.xml".
+                    // "-o=x.xml" gives inlinedValue "x.xml".
                     if (string.Compare(arg, attr.ShortName, StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         if (arg.IndexOf(attr.ShortName + "=", StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            tmpData = arg.Substring(attr.ShortName.Length + 1);
+                            inlinedValue = arg.Substring(attr.ShortName.Length + 1);
                         }
                         else if (string.Compare(arg, attr.Name, StringComparison.OrdinalIgnoreCase) != 0)
                         {
@@ -127,7 +127,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker
                             {
                                 continue;
                             }
-                            tmpData = arg.Substring(attr.Name.Length + 1);
+                            inlinedValue = arg.Substring(attr.Name.Length + 1);
                         }
                     }
                     recognizedArgs.Add(current);
@@ -140,13 +140,13 @@ namespace Siemens.Automation.Setup.Inventory.Worker
                         isSet = true;
                         break;
                     }
-                    else if (tmpData == null && argsEnum.MoveNext())
+                    else if (inlinedValue == null && argsEnum.MoveNext())
                     {
                         current = argsEnum.Current;
                     }
                     else
                     {
-                        current = tmpData;
+                        current = inlinedValue;
                     }
                     if (current == null)
                     {
@@ -169,7 +169,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker
                     }
                     // The separate value argument is marked used so it is not reported as
                     // unrecognized.
-                    if (tmpData == null)
+                    if (inlinedValue == null)
                     {
                         recognizedArgs.Add(current);
                     }

@@ -153,7 +153,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker
         /// </summary>
         void mnuDataLoad_Click(object sender, EventArgs e)
         {
-            InventoryDS _InventoryDS = null;
+            InventoryDS ds = null;
 
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.AddExtension = true;
@@ -166,11 +166,11 @@ namespace Siemens.Automation.Setup.Inventory.Worker
             dlg.Title = "Please select the file to open";
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                _InventoryDS = new InventoryDS();
-                _InventoryDS.ReadXml(dlg.FileName);
+                ds = new InventoryDS();
+                ds.ReadXml(dlg.FileName);
                 // Rows read from the file are marked Unchanged rather than Added.
-                _InventoryDS.AcceptChanges();
-                LoadData(_InventoryDS);
+                ds.AcceptChanges();
+                LoadData(ds);
             }
         }
 

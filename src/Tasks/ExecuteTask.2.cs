@@ -68,8 +68,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                         // Percent is reported before the increment, so the start event shows the
                         // progress made before this part.
                         var startArg = new ExecuteTaskProgressEventArgs() { Action = "Start uninstalling part: " + part.Name, Status = SoftPartStatus.Running, Part = part, Percent = current / total };
-                        TaskProgressEventArgs progressArgs = startArg;
-                        RaiseProgressEvent(progressArgs);
+                        RaiseProgressEvent(startArg);
 
                         // A progress listener may request cancellation while handling the start
                         // event; the part is then left as Running and never uninstalled.
@@ -85,9 +84,8 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                         // A null result counts as Failed/Error, the same as a result that did not
                         // succeed.
                         var resultArgs = new ExecuteTaskProgressEventArgs() { Action = string.Format("Completed '{0}'; Returned '{1}'", part.Name, result == null ? ResultCodeType.Failed : result.ResultCode), Part = part, Percent = ++current / total, Result = result, Status = result == null ? SoftPartStatus.Error : (result.SetupSucceeded ? SoftPartStatus.Success : SoftPartStatus.Error) };
-                        progressArgs = resultArgs;
-                        RaiseLogMessage("Result: " + progressArgs.Action);
-                        RaiseProgressEvent(progressArgs);
+                        RaiseLogMessage("Result: " + resultArgs.Action);
+                        RaiseProgressEvent(resultArgs);
                         RaiseLogMessage(LogMessageSeverity.Significant, "END uninstall of unit: " + part.ToString());
 
                         // Stop after the first failure: later parts may depend on this one being

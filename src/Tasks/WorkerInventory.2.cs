@@ -142,9 +142,9 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                                 // parent is kept.
                                 if (!CommandLine.Recursive)
                                 {
-                                    foreach (string key2 in currentChild.ParentParts.Keys)
+                                    foreach (string parentKey in currentChild.ParentParts.Keys)
                                     {
-                                        if (!plainParts.ContainsKey(key2))
+                                        if (!plainParts.ContainsKey(parentKey))
                                         {
                                             uninstallChild = false;
                                             break;
@@ -164,14 +164,14 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
                             // upward through the graph.
                             if (CommandLine.Recursive)
                             {
-                                foreach (string key2 in current.ParentParts.Keys)
+                                foreach (string parentKey in current.ParentParts.Keys)
                                 {
-                                    SoftPart currentParent = current.ParentParts[key2];
+                                    SoftPart currentParent = current.ParentParts[parentKey];
 
-                                    if (!plainParts.ContainsKey(key2))
+                                    if (!plainParts.ContainsKey(parentKey))
                                     {
                                         RaiseLogMessage("Adding related parent: " + currentParent.ToString());
-                                        plainParts.Add(key2, currentParent);
+                                        plainParts.Add(parentKey, currentParent);
                                         partListFound.Add(currentParent);
                                     }
                                 }

@@ -12,7 +12,7 @@ namespace Siemens.Automation.Setup.Inventory.Worker.Tasks
     public delegate void TaskProgressEventHandler(object sender, TaskProgressEventArgs e);
 
     /// <summary>
-    /// A swok restricted to one task that can show some progrss
+    /// A worker restricted to one task that can show some progress
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("{ToString()}")]
     public abstract class WorkerTaskBase : MessageSender, IWorkerTask

@@ -12,7 +12,7 @@ using Xunit;
 namespace InventoryWorker.Tests
 {
     /// <summary>
-    /// One test a job, run as the program runs it.
+    /// One test for each mode of the program, run as the program runs it.
     /// </summary>
     public class JobTests
     {
